@@ -1,0 +1,104 @@
+using System;
+using System.Net.Sockets;
+using System.Windows.Forms;
+
+class myTCP
+{
+    public static void ConnectCB(IAsyncResult iar)
+    {
+        SocketException se = null;
+        // AsyncState must be the Socket passed to BeginConnect; any other state object makes this
+        // cast throw.
+        Socket s = (Socket)iar.AsyncState;
+        try
+        {
+            // Only SocketException is caught, so other failures propagate on the callback thread.
+            s.EndConnect(iar);
+        }
+        catch (SocketException err)
+        {
+            se = err;
+            // 接続失敗
+            MessageBox.Show(se.Message, "ConnectCB", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+        }
+    }
+
+    public static void DisconnectCB(IAsyncResult iar)
+    {
+        Socket s = (Socket)iar.AsyncState;
+        SocketException se = null;
+        try
+        {
+            s.EndDisconnect(iar);
+            // Close runs only after a successful EndDisconnect; if EndDisconnect throws, the
+            // socket stays open.
+            s.Close();
+        }
+        catch (SocketException err)
+        {
+            se = err;
+            MessageBox.Show(se.Message, "DisconnectCB", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+        }
+        catch (ObjectDisposedException) { }
+    }
+
+    public static void SendCB(IAsyncResult iar)
+    {
+        Socket s = (Socket)iar.AsyncState;
+        // Errors are not caught here; a failed send throws on the callback thread.
+        s.EndSend(iar);
+    }
+}
+class StateObject
+{
+    private int _bufSize;
+    private Socket _workSocket;
+    private byte[] _message;
+
+    public int bufSize
+    {
+        get
+        {
+            int result = _bufSize;
+            return result;
+        }
+        set
+        {
+            _bufSize = value;
+        }
+    }
+
+    public Socket workSocket
+    {
+        get
+        {
+            Socket result = _workSocket;
+            return result;
+        }
+        set
+        {
+            _workSocket = value;
+        }
+    }
+
+    public byte[] message
+    {
+        get
+        {
+            byte[] result = _message;
+            return result;
+        }
+        set
+        {
+            _message = value;
+        }
+    }
+
+    public StateObject(Socket sock, int bufsize)
+    {
+        workSocket = sock;
+        bufSize = bufsize;
+        // The receive buffer is allocated once at the requested size; a negative size throws.
+        message = new byte[bufsize];
+    }
+}
