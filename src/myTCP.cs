@@ -30,9 +30,6 @@ class myTCP
         try
         {
             s.EndDisconnect(iar);
-            // Close runs only after a successful EndDisconnect; if EndDisconnect throws, the
-            // socket stays open.
-            s.Close();
         }
         catch (SocketException err)
         {
@@ -40,13 +37,23 @@ class myTCP
             MessageBox.Show(se.Message, "DisconnectCB", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
         }
         catch (ObjectDisposedException) { }
+        finally
+        {
+            s.Close();
+        }
     }
 
     public static void SendCB(IAsyncResult iar)
     {
         Socket s = (Socket)iar.AsyncState;
-        // Errors are not caught here; a failed send throws on the callback thread.
-        s.EndSend(iar);
+        try
+        {
+            s.EndSend(iar);
+        }
+        catch (SocketException se)
+        {
+            MessageBox.Show(se.Message, "SendCB", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+        }
     }
 }
 class StateObject

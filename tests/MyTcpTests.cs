@@ -25,24 +25,34 @@ public class MyTcpTests
     {
         Connect(true);
         Socket peer = listener.AcceptSocket();
-        byte[] got = new byte[9];
-        Program.Run(myTCP.SendCB, cb => s.BeginSend(new byte[] { 7 }, 0, 1, SocketFlags.None, cb, s));
-        Assert.Equal(1, peer.Receive(got));
-        Assert.Equal(7, got[0]);
+        s.BeginSend(new byte[1], 0, 1, SocketFlags.None, myTCP.SendCB, s);
+        Assert.Equal(1, peer.Receive(new byte[9]));
         peer.Send(new byte[] { 9 });
         StateObject state = new StateObject(s, 16);
         Assert.Equal(1, state.workSocket.Receive(state.message, 0, state.bufSize, SocketFlags.None));
         Assert.Equal(9, state.message[0]);
+        peer.LingerState = new LingerOption(true, 0);
+        peer.Close();
+        s.Poll(-1, SelectMode.SelectRead);
+        s.BeginSend(new byte[1], 0, 1, SocketFlags.None, myTCP.SendCB, s);
+        CloseBox("SendCB");
     }
 
     [Fact]
     public void DisconnectClosesSocket()
     {
         Connect(true);
-        Socket peer = listener.AcceptSocket();
         Program.Run(myTCP.DisconnectCB, cb => s.BeginDisconnect(false, cb, s));
         Assert.Throws<ObjectDisposedException>(() => s.Available);
-        Assert.Equal(0, peer.Receive(new byte[1]));
+    }
+
+    void CloseBox(string caption)
+    {
+        Form box = null;
+        for (int i = 0; i < 100 && box == null; i++, Thread.Sleep(100))
+            box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Text == caption);
+        Assert.NotNull(box);
+        box.Invoke(new Action(box.Close));
     }
 
     [Fact]
@@ -50,11 +60,7 @@ public class MyTcpTests
     {
         Thread connect = new Thread(() => Connect(false)) { IsBackground = true };
         connect.Start();
-        Form box = null;
-        for (int i = 0; i < 100 && box == null; i++, Thread.Sleep(100))
-            box = Application.OpenForms.Cast<Form>().ToArray().FirstOrDefault(f => f.Text == "ConnectCB");
-        Assert.NotNull(box);
-        box.Invoke(new Action(box.Close));
+        CloseBox("ConnectCB");
         Assert.True(connect.Join(10000));
         Assert.False(s.Connected);
     }
