@@ -66,8 +66,7 @@ class StateObject
     {
         get
         {
-            int result = _bufSize;
-            return result;
+            return _bufSize;
         }
         set
         {
@@ -79,8 +78,7 @@ class StateObject
     {
         get
         {
-            Socket result = _workSocket;
-            return result;
+            return _workSocket;
         }
         set
         {
@@ -92,8 +90,7 @@ class StateObject
     {
         get
         {
-            byte[] result = _message;
-            return result;
+            return _message;
         }
         set
         {
